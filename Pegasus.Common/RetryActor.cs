@@ -1,0 +1,28 @@
+using System;
+using System.Threading;
+
+namespace Pegasus.Common.Utilities
+{
+    public static class RetryActor
+    {
+        /// <summary>
+        /// Runs the action up to maxRetryCount times, minRetryInterval apart; the last failure is
+        /// rethrown as it is.
+        /// </summary>
+        public static void Do(Action action, TimeSpan minRetryInterval = default, int maxRetryCount = 3)
+        {
+            for (var attempt = 1; ; attempt++)
+            {
+                try
+                {
+                    action();
+                    return;
+                }
+                catch when (attempt < maxRetryCount)
+                {
+                    Thread.Sleep(minRetryInterval);
+                }
+            }
+        }
+    }
+}
