@@ -3,9 +3,7 @@ using Unity;
 
 namespace Pegasus.Common.MessagingInterfaces
 {
-    /// <summary>
-    /// An engine adds its receive endpoints to the bus, resolving its consumers from the container.
-    /// </summary>
+    // An engine adds its receive endpoints, resolving its consumers from the container.
     public interface IEngineModule
     {
         void Configure(IBusFactoryConfigurator configurator, IUnityContainer container);

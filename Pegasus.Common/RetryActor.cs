@@ -5,10 +5,7 @@ namespace Pegasus.Common.Utilities
 {
     public static class RetryActor
     {
-        /// <summary>
-        /// Runs the action up to maxRetryCount times, minRetryInterval apart; the last failure is
-        /// rethrown as it is.
-        /// </summary>
+        // Up to maxRetryCount attempts, minRetryInterval apart; the last failure is rethrown.
         public static void Do(Action action, TimeSpan minRetryInterval = default, int maxRetryCount = 3)
         {
             for (var attempt = 1; ; attempt++)

@@ -1,7 +1,6 @@
-// Stand-in for Topshelf, which no registry here serves: only the members that the services call.
-// Run starts the service in this console and stops it on Ctrl+C. There is no Windows service
-// manager here, so the service settings (dependencies, timeouts, recovery, assembly info) are
-// taken and not used.
+// Stand-in for Topshelf, which no registry here serves: Run starts the service in the console and
+// stops it on Ctrl+C. With no Windows service manager here, the service settings (dependencies,
+// timeouts, recovery, assembly info) are taken and not used.
 using System;
 using System.Threading;
 
@@ -29,16 +28,38 @@ namespace Topshelf
         public static TopshelfExitCode Run(Action<HostConfigurator> configure)
         {
             var host = new HostConfigurator();
-            configure(host);
-            return host.Run();
+            try
+            {
+                configure(host);
+                var service = host.Factory(host);
+                host.BeforeStart(host);
+                service.Start(host);
+                host.AfterStart(host);
+                var stop = new ManualResetEventSlim();
+                Console.CancelKeyPress += (sender, e) =>
+                {
+                    e.Cancel = true;
+                    stop.Set();
+                };
+                stop.Wait();
+                host.BeforeStop(host);
+                service.Stop(host);
+                host.AfterStop(host);
+                return TopshelfExitCode.Ok;
+            }
+            catch (Exception ex)
+            {
+                host.ExceptionHandler?.Invoke(ex);
+                return TopshelfExitCode.ServiceControlFailed;
+            }
         }
     }
 
     public class HostConfigurator : HostControl
     {
-        private Func<HostConfigurator, ServiceControl> _factory;
-        private Action<HostControl> _beforeStart, _afterStart, _beforeStop, _afterStop;
-        private Action<Exception> _onException;
+        internal Func<HostConfigurator, ServiceControl> Factory;
+        internal Action<HostControl> BeforeStart, AfterStart, BeforeStop, AfterStop;
+        internal Action<Exception> ExceptionHandler;
 
         public void UseAssemblyInfoForServiceInfo() { }
         public void DependsOn(string serviceName) { }
@@ -48,45 +69,17 @@ namespace Topshelf
         public void RestartService(int delayInMinutes) { }
         public void OnCrashOnly() { }
         public void SetResetPeriod(int days) { }
-
-        public void OnException(Action<Exception> callback) => _onException = callback;
-        public void BeforeStartingService(Action<HostControl> callback) => _beforeStart = callback;
-        public void AfterStartingService(Action<HostControl> callback) => _afterStart = callback;
-        public void BeforeStoppingService(Action<HostControl> callback) => _beforeStop = callback;
-        public void AfterStoppingService(Action<HostControl> callback) => _afterStop = callback;
+        public void OnException(Action<Exception> callback) => ExceptionHandler = callback;
+        public void BeforeStartingService(Action<HostControl> callback) => BeforeStart = callback;
+        public void AfterStartingService(Action<HostControl> callback) => AfterStart = callback;
+        public void BeforeStoppingService(Action<HostControl> callback) => BeforeStop = callback;
+        public void AfterStoppingService(Action<HostControl> callback) => AfterStop = callback;
 
         public void Service<T>(Func<HostConfigurator, T> factory, Action<HostConfigurator> configure)
             where T : class, ServiceControl
         {
-            _factory = factory;
+            Factory = factory;
             configure(this);
-        }
-
-        internal TopshelfExitCode Run()
-        {
-            try
-            {
-                var service = _factory(this);
-                _beforeStart?.Invoke(this);
-                service.Start(this);
-                _afterStart?.Invoke(this);
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (sender, e) =>
-                {
-                    e.Cancel = true;
-                    stop.Set();
-                };
-                stop.Wait();
-                _beforeStop?.Invoke(this);
-                service.Stop(this);
-                _afterStop?.Invoke(this);
-                return TopshelfExitCode.Ok;
-            }
-            catch (Exception ex)
-            {
-                _onException?.Invoke(ex);
-                return TopshelfExitCode.ServiceControlFailed;
-            }
         }
     }
 }
