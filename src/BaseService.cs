@@ -79,6 +79,8 @@ namespace Pegasus.Backend.Services.BaseServer
         {
             // A new container is created on every attempt, so a retry drops registrations left by
             // a failed one.
+            _bus?.Stop(TimeSpan.FromSeconds(StopSeconds));
+            _container?.Dispose();
             _container = new UnityContainer();
             _logger = CommonLogger.GetCurrent<BaseService>();
             _container.RegisterType<IPublishEndpoint, Publisher>(new ContainerControlledLifetimeManager());

@@ -39,9 +39,8 @@ namespace Pegasus.Backend.Services.BaseServer
                     });
                 });
 
-                // Topshelf allows 120 s, fewer than the 360 s bus start wait, so a slow start is
-                // cut short by the host.
-                x.SetStartTimeout(TimeSpan.FromSeconds(120));
+                // Room for three 360 s bus start attempts.
+                x.SetStartTimeout(TimeSpan.FromSeconds(1200));
                 x.SetStopTimeout(TimeSpan.FromSeconds(120));
 
                 x.EnableServiceRecovery(r =>
